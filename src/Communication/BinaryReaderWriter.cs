@@ -79,8 +79,6 @@ namespace TorteDex.Communication
                     // 0x62.
                     _packetBuf.Add(b);
 
-                    if (_packetBuf.Count < 4) continue;
-
                     // Bytes 2 and 3 hold a little-endian payload length; the 6 adds the two header
                     // bytes after the sync pair and the two checksum bytes, so a length field of
                     // 0x0010 gives 22.

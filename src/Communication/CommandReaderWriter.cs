@@ -230,8 +230,6 @@ namespace TorteDex.Communication
                     }
                 }
                 string readResponse;
-                // Unlike the non-retransmit path, this path does not clear an earlier error flag,
-                // so a stale VNERR can be thrown here.
                 if (Read(timeout, out readResponse, responseCheck))
                 {
                     return readResponse;
@@ -260,6 +258,8 @@ namespace TorteDex.Communication
 
             byte[] bytes = _encoding.GetBytes(cmd);
 
+            // Clears any error left from a previous command so it is not thrown for this one.
+            _errorReceivedForCommand = false;
             _dcs.Send(bytes, timestamp);
         }
 
@@ -274,9 +274,6 @@ namespace TorteDex.Communication
         /// <exception cref="System.TimeoutException">Thrown if no response is received within the <see cref="CommandReaderWriter.ResponseTimeout" /> property.</exception>
         public string Read(string responseCheck = null)
         {
-
-            // Clears any error left from a previous command so it is not thrown for this one.
-            _errorReceivedForCommand = false;
 
             string response;
             if (Read(ResponseTimeout, out response, responseCheck))

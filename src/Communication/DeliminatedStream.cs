@@ -120,11 +120,11 @@ namespace TorteDex.Communication
                 }
 
                 endDelIndex = -1;
-                // Only '\r' ends a line, whatever EndDelimination holds; the byte after it is
-                // dropped by the Substring below, which assumes a two-character "\r\n" ending.
+                // A line ends at the whole EndDelimination, which the Substring below drops; an
+                // ending split across two chunks is found once its last part arrives.
                 for (var i = startDelLength; i < strToProcess.Length; i++)
                 {
-                    if (strToProcess[i] != '\r')
+                    if (string.CompareOrdinal(strToProcess, i, EndDelimination, 0, EndDelimination.Length) != 0)
                         continue;
                     endDelIndex = i;
                     break;
@@ -150,7 +150,7 @@ namespace TorteDex.Communication
                 }
 
                 var str = strToProcess.Substring(startDelLength, endDelIndex - startDelLength);
-                strToProcess = strToProcess.Substring(endDelIndex + 1);
+                strToProcess = strToProcess.Substring(endDelIndex + EndDelimination.Length);
                 // Exceptions from subscribers are swallowed so one bad handler cannot stop the
                 // rest of the lines from being delivered or leave the buffer unsaved.
                 try

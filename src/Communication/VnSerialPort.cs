@@ -203,6 +203,19 @@ namespace TorteDex.Communication
         }
 
         /// <summary>
+        /// Sends the first <paramref name="numOfBytes"/> bytes out the serial port.
+        /// </summary>
+        /// <param name="toSend">The buffer holding the bytes to send.</param>
+        /// <param name="numOfBytes">How many bytes from the start of the buffer to send.</param>
+        /// <param name="timestamp">Timestamp corresponding to data send time.</param>
+        public void Send(byte[] toSend, int numOfBytes, DateTime timestamp)
+        {
+            var data = new byte[numOfBytes];
+            Array.Copy(toSend, data, numOfBytes);
+            Send(data, timestamp);
+        }
+
+        /// <summary>
         /// A map that contains the results of any port scanning taking place.
         /// </summary>
         private static readonly

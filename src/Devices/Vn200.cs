@@ -766,8 +766,8 @@ namespace TorteDex.Devices
 
         public void SetFilterBias(bool waitForReply = true)
         {
-            // The reply is matched on the header VNTAR, not VNSFB.
-            PerformTransaction("VNSFB", waitForReply, "VNTAR");
+            // The sensor answers with the command itself.
+            PerformTransaction("VNSFB", waitForReply, "VNSFB");
         }
 
         #region GPS Configuration Methods

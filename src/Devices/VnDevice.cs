@@ -1568,8 +1568,8 @@ namespace TorteDex.Devices
         /// </summary>
         private void ProcessConnectedVnSerialPort()
         {
-            // Only the types in this array are registered with the reader. A type left out, such
-            // as InsEcef, is never registered, whatever attribute it carries.
+            // Only the types in this array are registered with the reader. A type left out is
+            // never registered, whatever attribute it carries.
             var asyncOutputTypes = new[]
             {
                 AsyncOutputType.Off,
@@ -1592,7 +1592,7 @@ namespace TorteDex.Devices
                 AsyncOutputType.YprInertialTrueAccelerationAndAngularRates,
                 AsyncOutputType.YprInertialMagAccelAndAngular,
                 AsyncOutputType.ImuMeasurements,
-                AsyncOutputType.ImuMeasurements,
+                AsyncOutputType.InsEcef,
                 AsyncOutputType.GpsLla,
                 AsyncOutputType.InsLla,
                 AsyncOutputType.RawVoltage,
@@ -2306,10 +2306,28 @@ namespace TorteDex.Devices
                     parsedData.GpsVelocityUncertainty = ParseAsVnFloat(parameters.Dequeue());
                     parsedData.GpsTimeUncertainty = ParseAsVnFloat(parameters.Dequeue());
                     break;
+                case "VNINE":
+                    parsedData.GpsTow = ParseAsVnDouble(parameters.Dequeue());
+                    parsedData.GpsWeek = ParseAsVnUInt16(parameters.Dequeue());
+                    parsedData.InsStatus = InsStatus.Parse(ParseAsVnX2(parameters.Dequeue()));
+                    parsedData.YawPitchRoll = ExtractYawPitchRoll(parameters);
+                    parsedData.EstimatedPositionEcef = ExtractVector3Double(parameters);
+                    parsedData.EstimatedVelocityEcef = ExtractVector3Float(parameters);
+                    parsedData.EstimatedAttitudeUncertainty = ParseAsVnFloat(parameters.Dequeue());
+                    parsedData.EstimatedPositionUncertainty = ParseAsVnFloat(parameters.Dequeue());
+                    parsedData.EstimatedVelocityUncertainty = ParseAsVnFloat(parameters.Dequeue());
+                    break;
                 case "VNISL":
                     parsedData.YawPitchRoll = ExtractYawPitchRoll(parameters);
                     parsedData.EstimatedPositionLla = ExtractVector3Double(parameters);
                     parsedData.EstimatedVelocityNed = ExtractVector3Float(parameters);
+                    parsedData.Acceleration = ExtractVector3Float(parameters);
+                    parsedData.AngularRate = ExtractVector3Float(parameters);
+                    break;
+                case "VNISE":
+                    parsedData.YawPitchRoll = ExtractYawPitchRoll(parameters);
+                    parsedData.EstimatedPositionEcef = ExtractVector3Double(parameters);
+                    parsedData.EstimatedVelocityEcef = ExtractVector3Float(parameters);
                     parsedData.Acceleration = ExtractVector3Float(parameters);
                     parsedData.AngularRate = ExtractVector3Float(parameters);
                     break;
