@@ -428,11 +428,11 @@ namespace TorteDex.Communication
                 {
                     return;
                 }
-                OnAsyncErrorReceived(errorCode, timestamp);
-                // The event is raised before the flag is set, so handlers run before a waiting
-                // Read sees the error.
+                // The flag is set before the event is raised, so a command that a handler's caller
+                // sends next clears it instead of finding it set afterwards.
                 _errorReceivedForCommand = true;
                 _errorCodeForCommand = errorCode;
+                OnAsyncErrorReceived(errorCode, timestamp);
                 return;
             }
 
