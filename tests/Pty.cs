@@ -15,7 +15,6 @@ namespace TorteDex.Tests
     {
         private readonly string _folder;
         private readonly int _socatId;
-        private VnSerialPort _devicePort;
 
         static PtyPair()
         {
@@ -49,19 +48,24 @@ namespace TorteDex.Tests
         public string DevicePort { get; private set; }
 
         /// <summary>
+        /// The opened device end, once the stand-in is on it.
+        /// </summary>
+        public VnSerialPort DeviceEnd { get; private set; }
+
+        /// <summary>
         /// Opens the device end and puts the sensor stand-in on it.
         /// </summary>
         public SensorStandIn StartStandIn()
         {
-            _devicePort = new VnSerialPort(DevicePort, 115200);
-            _devicePort.Connect();
-            return new SensorStandIn(_devicePort);
+            DeviceEnd = new VnSerialPort(DevicePort, 115200);
+            DeviceEnd.Connect();
+            return new SensorStandIn(DeviceEnd);
         }
 
         public void Dispose()
         {
-            if (_devicePort != null && _devicePort.IsConnected)
-                _devicePort.Disconnect();
+            if (DeviceEnd != null && DeviceEnd.IsConnected)
+                DeviceEnd.Disconnect();
             using (var socat = Process.GetProcessById(_socatId))
             {
                 socat.Kill();
