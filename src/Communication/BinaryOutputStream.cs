@@ -139,19 +139,13 @@ namespace TorteDex.Communication
         }
 
         /// <summary>
-        ///     CRC-CCITT starting at 0, the same steps as the 16-bit CRC of VnAsciiPacket.
+        ///     CRC-CCITT starting at 0, by the steps of VnAsciiPacket's 16-bit CRC.
         /// </summary>
         private static ushort Crc16(List<byte> data, int start, int count)
         {
             var crc = (ushort) 0;
             for (var i = start; i < start + count; i++)
-            {
-                crc = (ushort) (crc >> 8 | crc << 8);
-                crc ^= data[i];
-                crc ^= (ushort) ((byte) (crc & 0xff) >> 4);
-                crc ^= (ushort) ((crc << 8) << 4);
-                crc ^= (ushort) (((crc & 0xff) << 4) << 1);
-            }
+                crc = VnAsciiPacket.UpdateCrc16(crc, data[i]);
             return crc;
         }
 

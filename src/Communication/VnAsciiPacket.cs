@@ -150,15 +150,25 @@ namespace TorteDex.Communication
             {
                 if (packet[i] == '*')
                     break;
-                // These steps run in a fixed order on a ushort. Each one depends on the value left
-                // by the one before, so reordering or widening them changes every result.
-                crc = (ushort) (crc >> 8 | crc << 8);
-                crc ^= (byte) packet[i];
-                crc ^= (ushort) ((byte) (crc & 0xff) >> 4);
-                crc ^= (ushort) ((crc << 8) << 4);
-                crc ^= (ushort) (((crc & 0xff) << 4) << 1);
+                crc = UpdateCrc16(crc, (byte) packet[i]);
             }
 
+            return crc;
+        }
+
+        /// <summary>
+        /// Folds one byte into a running CRC-CCITT. BinaryOutputStream checks the sensor's binary
+        /// packets with the same steps.
+        /// </summary>
+        internal static ushort UpdateCrc16(ushort crc, byte b)
+        {
+            // These steps run in a fixed order on a ushort. Each one depends on the value left
+            // by the one before, so reordering or widening them changes every result.
+            crc = (ushort) (crc >> 8 | crc << 8);
+            crc ^= b;
+            crc ^= (ushort) ((byte) (crc & 0xff) >> 4);
+            crc ^= (ushort) ((crc << 8) << 4);
+            crc ^= (ushort) (((crc & 0xff) << 4) << 1);
             return crc;
         }
 
