@@ -92,7 +92,7 @@ namespace TorteDex.Tests
         }
 
         [Fact]
-        public void DcmIsTransposedBelowFirmware1_1_143()
+        public void DcmIsTransposedBelowFirmware1_1_143AndMatchesTheBinaryOutput()
         {
             StandIn.Registers[4] = "1.1.142.0";
             Sensor.GetFirmwareVersion();
@@ -104,6 +104,17 @@ namespace TorteDex.Tests
             Fields.AssertNumbered(Fields.Of(_raised[0].Dcm));
             Assert.Equal(new double[] { 1, 4, 7, 2, 5, 8, 3, 6, 9 }, Fields.Of(_raised[1].Dcm));
             Assert.NotNull(Sensor.CurrentAttitude);
+
+            // The same nine values, column by column, as a VNDCM line and as a binary Attitude group.
+            var sent = new Attitude(YawPitchRoll.CreateFromDegs(75, 5, -10)).Dcm.Transpose();
+            var columns = Fields.Of(sent).Select(v => (float)v).ToList();
+            StandIn.SendAsciiOutput("VNDCM," + string.Join(",", columns.Select(v => v.ToString("R", System.Globalization.CultureInfo.InvariantCulture))));
+            StandIn.SendBinaryOutput(0x10, new ushort[] { 0x0008 }, columns.SelectMany(BitConverter.GetBytes).ToArray());
+
+            Assert.Equal(4, _raised.Count);
+            Assert.Equal(_raised[2].Dcm, _raised[3].Dcm);
+            var ypr = Fields.Of(_raised[3].Attitude.YawPitchRoll);
+            Assert.Equal(new double[] { 75, 5, -10 }, ypr.Select(v => Math.Round(v, 4)));
         }
     }
 
@@ -136,7 +147,7 @@ namespace TorteDex.Tests
                     d.GpsPositionEcef, d.GpsVelocityNed, d.GpsVelocityEcef, d.GpsPositionUncertaintyNed, d.GpsVelocityUncertainty,
                     d.GpsTimeUncertainty))),
             Tuple.Create((ushort)0x0FFF, "H fff ffff fffffffff fff fff fff fff fff fff x28 x24",
-                (Func<CompositeData, List<double>>)(d => Fields.Of(d.VpeStatus, d.YawPitchRoll, d.Quaternion, d.Dcm, d.MagneticNed,
+                (Func<CompositeData, List<double>>)(d => Fields.Of(d.VpeStatus, d.YawPitchRoll, d.Quaternion, d.Dcm.Transpose(), d.MagneticNed,
                     d.AccelerationNed, d.LinearAccelerationBody, d.LinearAccelerationNed, d.YawPitchRollUncertainty,
                     new YawPitchRoll(new[] { d.YawPitchRollRate.X, d.YawPitchRollRate.Y, d.YawPitchRollRate.Z })))),
             Tuple.Create((ushort)0x1FFF, "H ddd ddd fff fff fff fff fff fff f f x68 x64",
@@ -275,7 +286,7 @@ namespace TorteDex.Tests
             Assert.Null(new CompositeData().Attitude);
             Assert.Same(ypr, new CompositeData { YawPitchRoll = ypr, Quaternion = q, Dcm = dcm }.Attitude.YawPitchRoll);
             Assert.Same(q, new CompositeData { Quaternion = q, Dcm = dcm }.Attitude.Quaternion);
-            Assert.Equal(dcm.Transpose(), new CompositeData { Dcm = dcm }.Attitude.Dcm);
+            Assert.Same(dcm, new CompositeData { Dcm = dcm }.Attitude.Dcm);
 
             Assert.Null(new CompositeData().Position);
             var position = new CompositeData
@@ -306,7 +317,11 @@ namespace TorteDex.Tests
             };
 
             Assert.True(make(10).Equals(make(10)));
-            Assert.Equal(make(10).GetHashCode(), make(10).GetHashCode());
+            var later = make(10);
+            later.TimeStamp = DateTime.Now.AddSeconds(1);
+            later.AsyncCount = 7;
+            Assert.True(make(10).Equals(later));
+            Assert.Equal(make(10).GetHashCode(), later.GetHashCode());
             Assert.Equal(make(10).ToString(), make(10).ToString());
             Assert.Contains("Acceleration: (0, 0, -9.8)", make(10).ToString());
             Assert.False(make(10).Equals(make(11)));

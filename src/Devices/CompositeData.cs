@@ -109,8 +109,7 @@ namespace TorteDex.Devices
                 }
                 if (this.Dcm != null)
                 {
-                    // The stored DCM is transposed again before it is wrapped in an Attitude.
-                    return new Attitude(this.Dcm.Transpose());
+                    return new Attitude(this.Dcm);
                 }
                 return null;
             }
@@ -737,7 +736,7 @@ namespace TorteDex.Devices
             if ((options & BinaryOutputConfig.AttitudeGroupOptions.Dcm) ==BinaryOutputConfig.AttitudeGroupOptions.Dcm)
             {
                 // The nine floats arrive in the order m11, m21, m31, m12 and so on. They are
-                // placed by those names into the array, and the result is then transposed.
+                // placed by those names into the array.
                 float m11 = BitConverter.ToSingle(binaryMessage, index);
                 float m21 = BitConverter.ToSingle(binaryMessage, index + 4);
                 float m31 = BitConverter.ToSingle(binaryMessage, index + 8);
@@ -753,7 +752,7 @@ namespace TorteDex.Devices
                     {m11, m12, m13},
                     {m21, m22, m23},
                     {m31, m32, m33}
-                }).Transpose();
+                });
                 index += 36;
                 
             }
@@ -1062,8 +1061,8 @@ namespace TorteDex.Devices
 
         /// <summary>
         /// Combines members by multiplying by 397 and XOR-ing, with unchecked arithmetic so that
-        /// overflow wraps. Null reference members contribute 0, and a null Nullable value hashes to
-        /// 0.
+        /// overflow wraps. Null members contribute 0. Only the members that Equals compares are
+        /// used.
         /// </summary>
         public override int GetHashCode()
         {
@@ -1079,11 +1078,6 @@ namespace TorteDex.Devices
                 result = (result * 397) ^ (this.AccelerometerRawVoltage != null ? this.AccelerometerRawVoltage.GetHashCode() : 0);
                 result = (result * 397) ^ (this.MagnetometerRawVoltage != null ? this.MagnetometerRawVoltage.GetHashCode() : 0);
                 result = (result * 397) ^ (this.GyroRawVoltage != null ? this.GyroRawVoltage.GetHashCode() : 0);
-
-                result = (result * 397) ^ (this.TemperatureRawVoltage.GetHashCode());
-                result = (result * 397) ^ (this.AngularUncompensated != null ? this.AngularUncompensated.GetHashCode() : 0);
-                result = (result * 397) ^ (TimeStamp.GetHashCode());
-                result = (result * 397) ^ (AsyncCount.GetHashCode());
 
                 return result;
             }
