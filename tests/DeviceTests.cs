@@ -35,9 +35,11 @@ namespace TorteDex.Tests
         public void ConnectsAndDisconnectsOverAStream()
         {
             var link = new TwoEndpointMemorySimpleStream();
-            new SensorStandIn(link.SimpleStream2);
+            var standIn = new SensorStandIn(link.SimpleStream2);
             var sensor = new Vn200(link.SimpleStream1);
             var changes = new List<bool>();
+            var raised = 0;
+            sensor.AsyncDataReceived += (s, e) => raised++;
             sensor.ConnectionStatusChanged += (s, e) => changes.Add(sensor.IsConnected);
 
             Assert.Throws<InvalidOperationException>(() => sensor.GetModelNumber());
@@ -46,7 +48,12 @@ namespace TorteDex.Tests
             Assert.Equal("VN-200T-CR", sensor.GetModelNumber());
             sensor.Disconnect();
             Assert.Throws<InvalidOperationException>(() => sensor.Disconnect());
-            Assert.Equal(new[] { true, false }, changes);
+
+            sensor.Connect();
+            Assert.Equal("VN-200T-CR", sensor.GetModelNumber());
+            standIn.SendAsciiOutput("VNYPR,1,2,3");
+            Assert.Equal(1, raised);
+            Assert.Equal(new[] { true, false, true }, changes);
         }
 
         [Fact]

@@ -26,7 +26,7 @@ namespace TorteDex.Tests
                 { "20", Poll(20, 9, s => Of(s.GetMagneticAccelerationAndAngularRates(), d => new object[] { d.Magnetic, d.Acceleration, d.AngularRate })) },
                 { "27", Poll(27, 12, s => Of(s.GetYawPitchRollMagneticAccelerationAndAngularRates(), d => new object[] { d.YawPitchRoll, d.Magnetic, d.Acceleration, d.AngularRate })) },
                 { "47", Poll(47, 12, s => { Matrix c; Vector b; s.GetCalculatedMagnetometerCalibration(out c, out b); return Fields.Of(c, b); }) },
-                { "54", Poll(54, 11, s => Of(s.GetImuMeasurements(), d => new object[] { d.MagneticUncompensated, d.AccelerationUncompensated, d.AngularUncompensated, d.Temperature, d.Pressure })) },
+                { "54", Poll(54, 11, s => Of(s.GetImuMeasurements(), d => new object[] { d.MagneticUncompensated, d.AccelerationUncompensated, d.AngularUncompensated, d.Temperature - 273.15, d.Pressure })) },
                 { "58", Poll(58, 15, s => Of(s.GetGpsSolutionLla(), d => new object[] { d.GpsTow, d.GpsWeek, d.GpsFix, d.GpsNumSats, d.GpsPositionLla, d.GpsVelocityNed, d.GpsPositionUncertaintyNed, d.GpsVelocityUncertainty, d.GpsTimeUncertainty })) },
                 { "63", Poll(63, 15, s => Of(s.GetInsSolutionLla(), d => new object[] { d.GpsTow, d.GpsWeek, d.InsStatus, d.YawPitchRoll, d.EstimatedPositionLla, d.EstimatedVelocityNed, d.EstimatedAttitudeUncertainty, d.EstimatedPositionUncertainty, d.EstimatedVelocityUncertainty })) },
                 { "59", Poll(59, 15, s => Of(s.GetGpsSolutionEcef(), d => new object[] { d.GpsTow, d.GpsWeek, d.GpsFix, d.GpsNumSats, d.GpsPositionEcef, d.GpsVelocityEcef, d.GpsPositionAccuracyEcef, d.GpsVelocityUncertainty, d.GpsTimeUncertainty })) },
@@ -34,8 +34,8 @@ namespace TorteDex.Tests
                 { "72", Poll(72, 15, s => Of(s.GetInsStateLla(), d => new object[] { d.YawPitchRoll, d.EstimatedPositionLla, d.EstimatedVelocityNed, d.Acceleration, d.AngularRate })) },
                 { "73", Poll(73, 15, s => Of(s.GetInsStateEcef(), d => new object[] { d.YawPitchRoll, d.EstimatedPositionEcef, d.EstimatedVelocityEcef, d.Acceleration, d.AngularRate })) },
                 { "80", Poll(80, 7, s => { float dt; Vector3 theta, velocity; s.GetDeltaThetaAndDeltaVelocity(out dt, out theta, out velocity); return Fields.Of(dt, theta, velocity); }) },
-                { "239", Poll(239, 9, s => Of(s.GetYawPitchRollTrueBodyAccelerationAndAngularRates(), d => new object[] { d.YawPitchRoll, d.Acceleration, d.AngularUncompensated })) },
-                { "240", Poll(240, 9, s => Of(s.GetYawPitchRollTrueInertialAccelerationAndAngularRates(), d => new object[] { d.YawPitchRoll, d.Acceleration, d.AngularUncompensated })) }
+                { "239", Poll(239, 9, s => Of(s.GetYawPitchRollTrueBodyAccelerationAndAngularRates(), d => new object[] { d.YawPitchRoll, d.LinearAccelerationBody, d.AngularRate })) },
+                { "240", Poll(240, 9, s => Of(s.GetYawPitchRollTrueInertialAccelerationAndAngularRates(), d => new object[] { d.YawPitchRoll, d.LinearAccelerationNed, d.AngularRate })) }
             };
 
         private static Tuple<int, int, Func<Vn200, List<double>>> Poll(int register, int count, Func<Vn200, List<double>> read)

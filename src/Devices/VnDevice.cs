@@ -1713,13 +1713,13 @@ namespace TorteDex.Devices
             _cmdRw.Stop();
 
             // Only serial mode closes the port. A stream given to the protected constructor stays
-            // open for its owner. _vnSerialPort is kept so a later Connect can open it again.
+            // open for its owner. _vnSerialPort and _ss are kept so a later Connect can use them
+            // again.
             if (IsInSerialPortMode)
                 _vnSerialPort.Disconnect();
 
             _binStream = null;
             _cmdRw = null;
-            _ss = null;
 
             // Raised after the fields are cleared, so handlers see IsConnected as false.
             OnConnectionStatusChanged();
@@ -3385,8 +3385,8 @@ namespace TorteDex.Devices
                                                                                     MConv.DegsToRads(ParseAsVnFloat(extract.Dequeue())),
                                                                                     MConv.DegsToRads(ParseAsVnFloat(extract.Dequeue()))
                                                                                 }),
-                                        Acceleration = ExtractVector3Float(extract),
-                                        AngularUncompensated = ExtractVector3Float(extract)
+                                        LinearAccelerationBody = ExtractVector3Float(extract),
+                                        AngularRate = ExtractVector3Float(extract)
                                     };
 
             return packet;
@@ -3415,8 +3415,8 @@ namespace TorteDex.Devices
                                                                                     MConv.DegsToRads(ParseAsVnFloat(extract.Dequeue())),
                                                                                     MConv.DegsToRads(ParseAsVnFloat(extract.Dequeue()))
                                                                                 }),
-                                        Acceleration = ExtractVector3Float(extract),
-                                        AngularUncompensated = ExtractVector3Float(extract)
+                                        LinearAccelerationNed = ExtractVector3Float(extract),
+                                        AngularRate = ExtractVector3Float(extract)
                                     };
 
             return packet;
@@ -4067,7 +4067,7 @@ namespace TorteDex.Devices
                                 MagneticUncompensated = ExtractVector3Float(extract),
                                 AccelerationUncompensated = ExtractVector3Float(extract),
                                 AngularUncompensated = ExtractVector3Float(extract),
-                                Temperature = ExtractFloat(extract),
+                                Temperature = MConv.CelsiusToKelvin(ExtractFloat(extract)),
                                 Pressure = ExtractFloat(extract)
                             };
 
