@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using TorteDex.Communication;
 using TorteDex.Devices;
 using TorteDex.Stubs;
@@ -22,6 +24,8 @@ namespace TorteDex.Tests
             packet.ChecksumModeUsed = VnAsciiPacket.ChecksumMode.Crc16;
             Assert.Equal("31C3", packet.ComputeChecksumString("123456789"));
             Assert.Equal("$VNRRG,01*E15F", packet.WrapCommand("VNRRG,01"));
+            Assert.True(packet.VerifyPacket("$VNRRG,01*E15F"));
+            Assert.False(packet.VerifyPacket("$VNRRG,01*E15E"));
 
             packet.ChecksumModeUsed = VnAsciiPacket.ChecksumMode.None;
             Assert.Throws<InvalidOperationException>(() => packet.ComputeChecksumString("1234"));
@@ -195,9 +199,37 @@ namespace TorteDex.Tests
             Assert.Equal(new[] { 8 }, codes);
             Assert.Equal("VNRRG,01,X", _rw.Transaction("VNRRG,01", "VNRRG,01"));
 
+            // An error that came with no command waiting is not the answer to the next one.
+            Reply("VNERR,08");
+            _rw.RetransmitsEnabled = true;
+            Assert.Equal("VNRRG,01,X", _rw.Transaction("VNRRG,01", "VNRRG,01"));
+
             _rw.Stop();
             Assert.Throws<InvalidOperationException>(() => _rw.Transaction("VNRRG,01"));
             Assert.Throws<InvalidOperationException>(() => _rw.Stop());
+        }
+
+        [Fact]
+        public void ErrorWakesACallThatIsWaiting()
+        {
+            var caller = Thread.CurrentThread;
+            _answer = cmd =>
+            {
+                // The error comes once the caller waits for its reply.
+                new Thread(() =>
+                {
+                    while ((caller.ThreadState & System.Threading.ThreadState.WaitSleepJoin) == 0)
+                        Thread.Yield();
+                    Reply("VNERR,08");
+                }).Start();
+                return new string[0];
+            };
+            _rw.ResponseTimeout = 10000;
+            _rw.Start();
+
+            var watch = Stopwatch.StartNew();
+            Assert.Throws<VnDeviceException>(() => _rw.Transaction("VNRRG,99", "VNRRG,99"));
+            Assert.True(watch.ElapsedMilliseconds < _rw.ResponseTimeout);
         }
     }
 

@@ -69,7 +69,8 @@ namespace TorteDex.Tests
             {
                 pty.StartStandIn();
 
-                var found = Assert.Single(VnSerialPort.FindAll(new[] { pty.HostPort }));
+                // A port that fails to open is skipped.
+                var found = Assert.Single(VnSerialPort.FindAll(new[] { pty.HostPort, pty.HostPort + "-missing" }));
 
                 Assert.Equal("VN-200T-CR", found.DeviceModel);
                 Assert.Equal(pty.HostPort, found.ComPortName);

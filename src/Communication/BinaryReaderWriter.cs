@@ -91,15 +91,17 @@ namespace TorteDex.Communication
                         if (IsPacketCorrect(_packetBuf))
                             OnDataReceived(e.TimeStamp, _packetBuf.GetRange(0, _packetBuf.Count - 2).ToArray());
 
-                        // Clearing here while _startOfPacketFound stays true means bytes after a
-                        // packet are buffered until the next 0xB5 0x62 pair clears the buffer
-                        // again.
+                        // The packet is done, so the bytes after it are searched for the next
+                        // 0xB5 0x62 pair.
                         _packetBuf.Clear();
+                        _startOfPacketFound = false;
                     }
+
+                    // Bytes inside a packet are not searched for the sync pair, so a payload that
+                    // holds 0xB5 0x62 is kept whole.
+                    continue;
                 }
 
-                // This check runs after the buffering above, so a sync pair inside a packet
-                // restarts collection and throws away the partial packet.
                 if (_lastByteWasFirstSyncChar)
                 {
                     if (b == SyncChar2)

@@ -99,8 +99,8 @@ namespace TorteDex.Communication
         private readonly DeliminatedStream _dcs;
 
         /// <summary>
-        /// Signalled for each queued response so a waiting Read wakes up; Read resets it after
-        /// dequeuing so it does not spin on a stale signal.
+        /// Signalled for each queued response and each VNERR packet so a waiting Read wakes up;
+        /// Read resets it after dequeuing so it does not spin on a stale signal.
         /// </summary>
         private readonly AutoResetEvent _responseReceivedEvent = new AutoResetEvent(false);
 
@@ -429,9 +429,12 @@ namespace TorteDex.Communication
                     return;
                 }
                 // The flag is set before the event is raised, so a command that a handler's caller
-                // sends next clears it instead of finding it set afterwards.
-                _errorReceivedForCommand = true;
+                // sends next clears it instead of finding it set afterwards. The code is stored
+                // before the flag, so a Read that sees the flag throws for this code, and the
+                // response event wakes a Read that is waiting.
                 _errorCodeForCommand = errorCode;
+                _errorReceivedForCommand = true;
+                _responseReceivedEvent.Set();
                 OnAsyncErrorReceived(errorCode, timestamp);
                 return;
             }

@@ -231,8 +231,17 @@ namespace TorteDex.Communication
                 // the only character is '$', so there is nothing to verify
                 return false;
 
-            // Verification always uses the 8-bit XOR and a two-hex-digit field, whatever
-            // ChecksumModeUsed is set to.
+            // In Crc16 mode the four hex digits after '*' must equal the 16-bit CRC, as
+            // WrapCommand writes it; every other mode checks the 8-bit XOR and two hex digits.
+            if (ChecksumModeUsed == ChecksumMode.Crc16)
+            {
+                var starIndex = packet.IndexOf('*');
+                ushort crcFromPacket;
+                return starIndex != -1 && packet.Length >= starIndex + 5
+                    && ushort.TryParse(packet.Substring(starIndex + 1, 4), NumberStyles.HexNumber, null, out crcFromPacket)
+                    && crcFromPacket == Compute16BitCrc(packet);
+            }
+
             return VerifyChecksum(packet);
         }
 

@@ -276,7 +276,17 @@ namespace TorteDex.Communication
         {
             var port = (string)portName;
             // A fresh instance per port keeps the scanner threads from sharing serial port state.
-            var result = new VnSerialPort { PortName = port }.ScanPort();
+            // A port that is busy or fails to open is skipped; an exception left unhandled on this
+            // thread would end the process.
+            DevicePortPair result;
+            try
+            {
+                result = new VnSerialPort { PortName = port }.ScanPort();
+            }
+            catch (Exception ex) when (ex is UnauthorizedAccessException || ex is System.IO.IOException)
+            {
+                return;
+            }
             if(result == null)
             {
                 return;
@@ -329,12 +339,12 @@ namespace TorteDex.Communication
         {
             // Returns false when no FTDIBUS entry lists this port name, so ports from other
             // drivers report failure here.
-            RegistryKey ftdibus = LocateComPortKeyForSpecifiedControlSet(controlSetName, comPortName);
+            using RegistryKey ftdibus = LocateComPortKeyForSpecifiedControlSet(controlSetName, comPortName);
             if (ftdibus == null)
                 return false;
 
             // Opened writable; this needs registry write access to HKLM and may throw without it.
-            RegistryKey deviceParameters = ftdibus.OpenSubKey(@"0000\Device Parameters", true);
+            using RegistryKey deviceParameters = ftdibus.OpenSubKey(@"0000\Device Parameters", true);
             if (deviceParameters == null)
             {
                 return false;
@@ -359,7 +369,7 @@ namespace TorteDex.Communication
         /// <returns>The list of control sets on the PC.</returns>
         private static string[] GetListOfAllControlSets()
         {
-            RegistryKey system = Registry.LocalMachine.OpenSubKey("SYSTEM");
+            using RegistryKey system = Registry.LocalMachine.OpenSubKey("SYSTEM");
 
             var output = new List<string>();
             foreach (string subKeyName in system.GetSubKeyNames())
@@ -408,13 +418,13 @@ namespace TorteDex.Communication
 
         private static bool DetermineIfComPortIsOptimized(string comPortName, string controlSetName)
         {
-            RegistryKey ftdibus = LocateComPortKeyForSpecifiedControlSet(controlSetName, comPortName);
+            using RegistryKey ftdibus = LocateComPortKeyForSpecifiedControlSet(controlSetName, comPortName);
             // A missing key, value or a value that is not an int counts as optimized; only an int
             // other than 1 returns false.
             if (ftdibus == null)
                 return true;
 
-            RegistryKey deviceParameters = ftdibus.OpenSubKey(@"0000\Device Parameters");
+            using RegistryKey deviceParameters = ftdibus.OpenSubKey(@"0000\Device Parameters");
             if (deviceParameters == null)
             {
                 return true;
@@ -440,7 +450,7 @@ namespace TorteDex.Communication
 
         private static RegistryKey LocateComPortKeyForSpecifiedControlSet(string controlSetName, string comPortName)
         {
-            RegistryKey systemEnum = Registry.LocalMachine.OpenSubKey($@"SYSTEM\{controlSetName}\Enum\FTDIBUS");
+            using RegistryKey systemEnum = Registry.LocalMachine.OpenSubKey($@"SYSTEM\{controlSetName}\Enum\FTDIBUS");
             if (systemEnum == null)
                 return null;
 
@@ -448,7 +458,7 @@ namespace TorteDex.Communication
             {
                 // Only the first instance subkey "0000" of each device is checked for the port
                 // name.
-                var deviceParamsTest = systemEnum.OpenSubKey(subKeyName + @"\0000\Device Parameters");
+                using var deviceParamsTest = systemEnum.OpenSubKey(subKeyName + @"\0000\Device Parameters");
                 if (deviceParamsTest != null)
                 {
                     var portNameValueTest = deviceParamsTest.GetValue("PortName");
@@ -501,13 +511,16 @@ namespace TorteDex.Communication
                 try
                 {
                     var startTime = DateTime.Now;
+                    var opened = false;
                     // Retries Connect for up to 1000 ms, every 50 ms, while the port reports
-                    // access denied, for example while another handle is still closing.
+                    // access denied, for example while another handle is still closing. If every
+                    // try is refused, this rate is skipped.
                     while ((DateTime.Now.Subtract(startTime)).TotalMilliseconds < MaxTimeToSpendTryingToOpenPort)
                     {
                         try
                         {
                             Connect();
+                            opened = true;
                             break;
                         }
                         catch (UnauthorizedAccessException)
@@ -520,6 +533,8 @@ namespace TorteDex.Communication
                         }
                         Thread.Sleep(DelayBetweenPortOpenAttempts);
                     }
+                    if (!opened)
+                        continue;
                 }
                 catch (System.IO.IOException)
                 {
