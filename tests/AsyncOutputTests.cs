@@ -235,6 +235,16 @@ namespace TorteDex.Tests
         }
 
         [Fact]
+        public void UtcTimeBeforeTheSensorKnowsItIsLeftUnset()
+        {
+            StandIn.SendBinaryOutput(0x02, new ushort[] { 0x00C0 }, new byte[8].Concat(BitConverter.GetBytes(7u)).ToArray());
+
+            var data = Assert.Single(_raised);
+            Assert.Null(data.UtcTime);
+            Assert.Equal(7u, data.SyncInCount);
+        }
+
+        [Fact]
         public void StatusWordIsVpeStatusOnlyForAVn100()
         {
             StandIn.SendBinaryOutput(0x01, new ushort[] { 0x1000 }, BitConverter.GetBytes((ushort)0x0306));

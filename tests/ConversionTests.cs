@@ -49,8 +49,9 @@ namespace TorteDex.Tests
             status = InsStatus.Parse((ushort)0x0021);
             Assert.Equal(InsStatus.InsMode.SomeTracking, status.Mode);
             Assert.False(status.GpsFix);
-            Assert.Equal(InsStatus.InsError.GpsError, status.Error);
+            Assert.Equal(InsStatus.InsError.MagPresError, status.Error);
             Assert.False(status.GpsCompass);
+            Assert.Equal(InsStatus.InsError.GpsError, InsStatus.Parse((ushort)0x0040).Error);
         }
 
         [Fact]

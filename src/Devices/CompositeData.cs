@@ -448,16 +448,23 @@ namespace TorteDex.Devices
             if ((options & BinaryOutputConfig.TimeGroupOptions.TimeUtc) ==BinaryOutputConfig.TimeGroupOptions.TimeUtc)
             {
                 // Eight bytes: a signed year offset from 2000 (so 24 gives 2024), then month, day,
-                // hour, minute, second, and a 16-bit millisecond value. An out-of-range part makes
-                // the DateTime constructor throw, and this group does not catch that.
-                cd.UtcTime = new DateTime(
-                    2000 + (sbyte)binaryMessage[index],
-                    binaryMessage[index + 1],
-                    binaryMessage[index + 2],
-                    binaryMessage[index + 3],
-                    binaryMessage[index + 4],
-                    binaryMessage[index + 5],
-                    BitConverter.ToUInt16(binaryMessage, index + 6));
+                // hour, minute, second, and a 16-bit millisecond value. As in the Gps group, parts
+                // that form no valid date before UTC is known leave UtcTime as it was, and the 8
+                // bytes are still skipped.
+                try
+                {
+                    cd.UtcTime = new DateTime(
+                        2000 + (sbyte)binaryMessage[index],
+                        binaryMessage[index + 1],
+                        binaryMessage[index + 2],
+                        binaryMessage[index + 3],
+                        binaryMessage[index + 4],
+                        binaryMessage[index + 5],
+                        BitConverter.ToUInt16(binaryMessage, index + 6));
+                }
+                catch (ArgumentOutOfRangeException)
+                {
+                }
                 index += 8;
             }
             if ((options & BinaryOutputConfig.TimeGroupOptions.SyncInCnt) ==BinaryOutputConfig.TimeGroupOptions.SyncInCnt)
@@ -960,10 +967,13 @@ namespace TorteDex.Devices
         /// <summary>
         /// Compares only the attitude, acceleration, magnetic, angular-rate, DCM and raw-voltage
         /// members. All other fields, including the timestamp and status values, do not affect
-        /// equality. A member that is null on both sides counts as equal.
+        /// equality. A member that is null on both sides counts as equal, and a null argument
+        /// gives false.
         /// </summary>
         public bool Equals(CompositeData other)
         {
+            if (other == null)
+                return false;
             if (this.YawPitchRoll == null && other.YawPitchRoll != null)
                 return false;
             if (this.YawPitchRoll != null && !this.YawPitchRoll.Equals(other.YawPitchRoll))

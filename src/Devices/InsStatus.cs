@@ -28,7 +28,8 @@ namespace TorteDex.Devices
 		};
 
 		/// <summary>
-		/// INS (Inertial Navigation System)- Error.
+		/// INS (Inertial Navigation System)- Error. Each error is one of bits 3 to 6 of the
+		/// status word, and its value is that bit divided by 8.
 		/// </summary>
 		public enum InsError
 		{
@@ -50,12 +51,12 @@ namespace TorteDex.Devices
 			/// <summary>
 			/// Magnetometer and Pressure Error.
 			/// </summary>		
-			MagPresError,
+			MagPresError = 4,
 
 			/// <summary>
 			/// GPS Error.
 			/// </summary>		
-			GpsError
+			GpsError = 8
 		}
 
 		/// <summary>

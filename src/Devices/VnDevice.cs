@@ -1282,6 +1282,7 @@ namespace TorteDex.Devices
             _cmdRw.Stop();
 
             // Remove event handlers.
+            _binStream.DataReceived -= BinStreamOnDataReceived;
             _cmdRw.AsyncOutputReceived -= CmdRwAsyncOutputReceived;
             _cmdRw.AsyncErrorReceived -= CmdRwAsyncErrorReceived;
 
@@ -1290,6 +1291,7 @@ namespace TorteDex.Devices
             // Clearing _cmdRw makes IsConnected false, so later calls on this object throw from
             // EnsureConnected. With _vnSerialPort also null, this object cannot connect again.
             _vnSerialPort = null;
+            _binStream = null;
             _cmdRw = null;
             _ss = null;
 
@@ -1734,6 +1736,7 @@ namespace TorteDex.Devices
 
             // Same teardown as Disconnect, except that the port is released with
             // AbsolutelyDisconnect.
+            _binStream.DataReceived -= BinStreamOnDataReceived;
             _cmdRw.AsyncOutputReceived -= CmdRwAsyncOutputReceived;
             _cmdRw.AsyncErrorReceived -= CmdRwAsyncErrorReceived;
             _cmdRw.Stop();
@@ -1741,6 +1744,7 @@ namespace TorteDex.Devices
             if (IsInSerialPortMode)
                 _vnSerialPort.AbsolutelyDisconnect();
 
+            _binStream = null;
             _cmdRw = null;
             _ss = null;
 
@@ -2336,10 +2340,9 @@ namespace TorteDex.Devices
                     parsedData.DeltaTheta = ExtractVector3Float(parameters);
                     parsedData.DeltaVelocity = ExtractVector3Float(parameters);
                     break;
-                // A header with no case here leaves parsedData empty. The method still returns
-                // true, so an empty CompositeData is stored and published.
+                // A header with no case here is not recognized, so nothing is stored or published.
                 default:
-                    break;	// Should not ever get here.
+                    return false;
             }
 
             // Process optional timestamp.
@@ -4633,23 +4636,31 @@ namespace TorteDex.Devices
 
             EnsureConnected();
 
-            // Setup a tempory event handler when doing this method for error code change.
+            // Setup a tempory event handler when doing this method for error code change. It is
+            // removed again however the change ends.
             _cmdRw.AsyncErrorReceived += CmdRwAsyncErrorReceivedCheckForChangeBaudRateFunction;
-            // Clears a signal left over from an earlier call, so only an InsufficientBaudRate
-            // error during this change counts.
-            _waitForErrorDuringChangeBaudRate.Reset();
-
-            // Sent without waiting for a reply. With pauseForErrorCheck true, the next 500 ms are
-            // watched for an InsufficientBaudRate error. If one arrives, the exception is thrown
-            // and the host port stays at the old rate. With false, the host port switches at once.
-            SetSerialBaudrate(baudrate, false);
-
-            // Wait for async message for an async error with the baudrate.
-            if(pauseForErrorCheck && _waitForErrorDuringChangeBaudRate.WaitOne(500, false))
+            try
             {
-                // If the event is received within the timeout start, then its an issue, 
-                // the sensor is probabaly pumping async messages at too high of a speed.
-                throw VnDeviceException.MakeExceptionFromErrorCode(ErrorCode.InsufficientBaudRate);
+                // Clears a signal left over from an earlier call, so only an InsufficientBaudRate
+                // error during this change counts.
+                _waitForErrorDuringChangeBaudRate.Reset();
+
+                // Sent without waiting for a reply. With pauseForErrorCheck true, the next 500 ms are
+                // watched for an InsufficientBaudRate error. If one arrives, the exception is thrown
+                // and the host port stays at the old rate. With false, the host port switches at once.
+                SetSerialBaudrate(baudrate, false);
+
+                // Wait for async message for an async error with the baudrate.
+                if(pauseForErrorCheck && _waitForErrorDuringChangeBaudRate.WaitOne(500, false))
+                {
+                    // If the event is received within the timeout start, then its an issue, 
+                    // the sensor is probabaly pumping async messages at too high of a speed.
+                    throw VnDeviceException.MakeExceptionFromErrorCode(ErrorCode.InsufficientBaudRate);
+                }
+            }
+            finally
+            {
+                _cmdRw.AsyncErrorReceived -= CmdRwAsyncErrorReceivedCheckForChangeBaudRateFunction;
             }
 
             // If baudrate is not supported by hardware, throws a <see cref="VnSerialPort.VnSerialPortException"/>.
@@ -4707,51 +4718,56 @@ namespace TorteDex.Devices
 
             var foundDevice = false;
 
-            // Tries 921600 first and 9600 last. Only the host port is switched on each pass; the
-            // sensor's rate is never written.
-            foreach (var baudrate in sortedBaudrates)
+            try
             {
-                // Try comm.
-                _vnSerialPort.ChangeBaudrate(baudrate);
+                // Tries 921600 first and 9600 last. Only the host port is switched on each pass; the
+                // sensor's rate is never written.
+                foreach (var baudrate in sortedBaudrates)
+                {
+                    // Try comm.
+                    _vnSerialPort.ChangeBaudrate(baudrate);
 
-                // We want the fast transmits enabled for the upper baudrates so set it first.
-                RetransmitsEnabled = true;
+                    // We want the fast transmits enabled for the upper baudrates so set it first.
+                    RetransmitsEnabled = true;
 
-                // Each probe waits DefaultRetransmitDelay (200 ms) for a reply, retransmitting
-                // every 50 ms below 115200 and every 25 ms from 115200 up. If every probe ends at
-                // its timeout, a search that finds nothing spends about 9 × 200 ms ≈ 1.8 s.
-                if (baudrate < 115200)
-                {
-                    ResponseTimeout = DefaultRetransmitDelay;
-                    RetransmitDelay = 50;
-                }
-                else
-                {
-                    ResponseTimeout = DefaultRetransmitDelay;
-                    RetransmitDelay = 25;
-                }
+                    // Each probe waits DefaultRetransmitDelay (200 ms) for a reply, retransmitting
+                    // every 50 ms below 115200 and every 25 ms from 115200 up. If every probe ends at
+                    // its timeout, a search that finds nothing spends about 9 × 200 ms ≈ 1.8 s.
+                    if (baudrate < 115200)
+                    {
+                        ResponseTimeout = DefaultRetransmitDelay;
+                        RetransmitDelay = 50;
+                    }
+                    else
+                    {
+                        ResponseTimeout = DefaultRetransmitDelay;
+                        RetransmitDelay = 25;
+                    }
 
-                try
-                {
-                    // Any reply to the model number read ends the search, with the host port left
-                    // at that rate. Only TimeoutException moves on to the next rate; any other
-                    // exception leaves the method. If no rate answers, the host port is left at
-                    // 9600.
-                    GetModelNumber();
-                    foundDevice = true;
-                    break;
-                }
-                catch (TimeoutException)
-                {
-                    // Can just safely pass here.
+                    try
+                    {
+                        // Any reply to the model number read ends the search, with the host port left
+                        // at that rate. Only TimeoutException moves on to the next rate; any other
+                        // exception leaves the method. If no rate answers, the host port is left at
+                        // 9600.
+                        GetModelNumber();
+                        foundDevice = true;
+                        break;
+                    }
+                    catch (TimeoutException)
+                    {
+                        // Can just safely pass here.
+                    }
                 }
             }
-
-            // Restore parameters.
-            RetransmitsEnabled = origRetransmitsEnabled;
-            // Put back whether or not a sensor was found.
-            ResponseTimeout = origResponseTimeout;
-            RetransmitDelay = origRetransmitDelay;
+            finally
+            {
+                // Restore parameters.
+                RetransmitsEnabled = origRetransmitsEnabled;
+                // Put back whether or not a sensor was found, and when a probe throws.
+                ResponseTimeout = origResponseTimeout;
+                RetransmitDelay = origRetransmitDelay;
+            }
 
             // Did we find the sensor?
             return foundDevice;
