@@ -32,6 +32,8 @@ namespace TorteDex.Communication
         private static readonly Dictionary<int, byte>[] FieldSizes = BuildFieldSizes();
 
         private readonly List<byte> _buffer = new List<byte>();
+        private readonly ISimpleStream _stream;
+        private EventHandler<StreamDataEventArgs> _dataReceived;
 
         /// <summary>
         ///     Creates a reader of the binary output arriving on the given stream.
@@ -39,13 +41,34 @@ namespace TorteDex.Communication
         /// <param name="stream">The stream the sensor's output arrives on.</param>
         public BinaryOutputStream(ISimpleStream stream)
         {
-            stream.DataReceived += StreamDataReceived;
+            _stream = stream;
         }
 
         /// <summary>
-        ///     Raised once for each packet whose CRC holds, with the packet from its sync byte through its CRC.
+        ///     Raised once for each packet whose CRC holds, with the packet from its sync byte through its CRC. The
+        ///     stream is listened to only while this event has a handler, so a reader left without one can be collected.
         /// </summary>
-        public event EventHandler<StreamDataEventArgs> DataReceived;
+        public event EventHandler<StreamDataEventArgs> DataReceived
+        {
+            add
+            {
+                lock (_buffer)
+                {
+                    if (_dataReceived == null)
+                        _stream.DataReceived += StreamDataReceived;
+                    _dataReceived += value;
+                }
+            }
+            remove
+            {
+                lock (_buffer)
+                {
+                    _dataReceived -= value;
+                    if (_dataReceived == null)
+                        _stream.DataReceived -= StreamDataReceived;
+                }
+            }
+        }
 
         private static Dictionary<int, byte>[] BuildFieldSizes()
         {
@@ -151,7 +174,7 @@ namespace TorteDex.Communication
 
         private void OnDataReceived(byte[] packet, DateTime timestamp)
         {
-            DataReceived?.Invoke(this, new StreamDataEventArgs(timestamp, packet));
+            _dataReceived?.Invoke(this, new StreamDataEventArgs(timestamp, packet));
         }
     }
 }

@@ -13,6 +13,7 @@ namespace TorteDex.Communication
         private const string DefaultStartDelimination = "";
         private readonly List<byte> _bytesToProcess = new List<byte>();
         private readonly ISimpleStream _ss;
+        private EventHandler<StreamDataEventArgs> _dataReceived;
 
         /// <summary>
         ///     Initializes a new instance of the <see cref="DeliminatedStream" /> class.
@@ -25,7 +26,6 @@ namespace TorteDex.Communication
             _ss = ss;
             StartDelimination = DefaultStartDelimination;
             EndDelimination = DefaultEndDelimination;
-            _ss.DataReceived += Ss_DataReceived;
         }
 
         /// <summary>
@@ -47,9 +47,31 @@ namespace TorteDex.Communication
         public string EndDelimination { get; set; }
 
         /// <summary>
-        ///     When data is returned to the application the DataReceived event is used.
+        ///     When data is returned to the application the DataReceived event is used. The wrapped stream
+        ///     is listened to only while this event has a handler, so a wrapper left without one can be
+        ///     collected while the wrapped stream lives on.
         /// </summary>
-        public event EventHandler<StreamDataEventArgs> DataReceived;
+        public event EventHandler<StreamDataEventArgs> DataReceived
+        {
+            add
+            {
+                lock (_bytesToProcess)
+                {
+                    if (_dataReceived == null)
+                        _ss.DataReceived += Ss_DataReceived;
+                    _dataReceived += value;
+                }
+            }
+            remove
+            {
+                lock (_bytesToProcess)
+                {
+                    _dataReceived -= value;
+                    if (_dataReceived == null)
+                        _ss.DataReceived -= Ss_DataReceived;
+                }
+            }
+        }
 
         /// <summary>
         ///     When data is sent to the sensor the DataSent event is used.
@@ -172,14 +194,14 @@ namespace TorteDex.Communication
 
         private void OnDataReceived(byte[] cmdPacket, DateTime timestamp)
         {
-            if (DataReceived == null) return;
+            if (_dataReceived == null) return;
             var args = new StreamDataEventArgs
                        {
                            Data = cmdPacket,
                            TimeStamp = timestamp
                        };
 
-            DataReceived(this, args);
+            _dataReceived(this, args);
         }
     }
 }
