@@ -3062,7 +3062,7 @@ namespace TorteDex.Devices
         {
             // Ten values in the order the getter reads them: angular walk, then the angular rate,
             // magnetic and acceleration vectors.
-            var response = PerformTransaction(String.Format("VNWRG,22,{0},{1},{2},{3},{4},{5},{6},{7},{8},{9}",
+            PerformTransaction(String.Format("VNWRG,22,{0},{1},{2},{3},{4},{5},{6},{7},{8},{9}",
                 DoubleToDeviceString(angularWalkVariance, "+0.000000E+00;-0.000000E+00"),
                 DoubleToDeviceString(angularVariance[0], "+0.000000E+00;-0.000000E+00"),
                 DoubleToDeviceString(angularVariance[1], "+0.000000E+00;-0.000000E+00"),
@@ -3100,7 +3100,7 @@ namespace TorteDex.Devices
             var c22 = ParseAsVnFloat(extract.Dequeue());
 
             sMatrix = new Matrix(new double[,] { { c00, c01, c02 }, { c10, c11, c12 }, { c20, c21, c22 } });
-            mVector = (Vector)ExtractVector3Float(extract);
+            mVector = ExtractVector3Float(extract);
         }
 
         /// <summary>
@@ -3113,7 +3113,7 @@ namespace TorteDex.Devices
         public void SetMagnetometerCompensation(Matrix sMatrix, Vector mVector, bool waitForReply = true)
         {
             // Written row by row, matching GetMagnetometerCompensation.
-            var response = PerformTransaction(String.Format("VNWRG,23,{0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11}",
+            PerformTransaction(String.Format("VNWRG,23,{0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11}",
                 DoubleToDeviceString(sMatrix[0, 0], "+0.000000E+00;-0.000000E+00"),
                 DoubleToDeviceString(sMatrix[0, 1], "+0.000000E+00;-0.000000E+00"),
                 DoubleToDeviceString(sMatrix[0, 2], "+0.000000E+00;-0.000000E+00"),
@@ -3225,7 +3225,7 @@ namespace TorteDex.Devices
         public void SetAccelerationCompensation(Matrix cMatrix, Vector bVector, bool waitForReply = true)
         {
             // Written row by row, matching GetAccelerationCompensation.
-            var response = PerformTransaction(String.Format("VNWRG,25,{0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11}",
+            PerformTransaction(String.Format("VNWRG,25,{0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11}",
                 DoubleToDeviceString(cMatrix[0, 0], "+0.000000E+00;-0.000000E+00"),
                 DoubleToDeviceString(cMatrix[0, 1], "+0.000000E+00;-0.000000E+00"),
                 DoubleToDeviceString(cMatrix[0, 2], "+0.000000E+00;-0.000000E+00"),
@@ -3277,7 +3277,7 @@ namespace TorteDex.Devices
         public void SetGyroCompensation(Matrix cMatrix, Vector bVector, bool waitForReply = true)
         {
             // Written row by row, matching GetGyroCompensation.
-            var response = PerformTransaction(String.Format("VNWRG,84,{0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11}",
+            PerformTransaction(String.Format("VNWRG,84,{0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11}",
                 DoubleToDeviceString(cMatrix[0, 0], "+0.000000E+00;-0.000000E+00"),
                 DoubleToDeviceString(cMatrix[0, 1], "+0.000000E+00;-0.000000E+00"),
                 DoubleToDeviceString(cMatrix[0, 2], "+0.000000E+00;-0.000000E+00"),
@@ -3325,7 +3325,7 @@ namespace TorteDex.Devices
         /// Enter <c>true</c> to wait for the reply and <c>false</c> to only send the command.</param>
         public void SetReferenceFrameRotation(Dcm matrix, bool waitForReply = true)
         {
-            var response = PerformTransaction(String.Format("VNWRG,26,{0},{1},{2},{3},{4},{5},{6},{7},{8}",
+            PerformTransaction(String.Format("VNWRG,26,{0},{1},{2},{3},{4},{5},{6},{7},{8}",
                 DoubleToDeviceString(matrix[0, 0], "+0.000000E+00;-0.000000E+00"),
                 DoubleToDeviceString(matrix[0, 1], "+0.000000E+00;-0.000000E+00"),
                 DoubleToDeviceString(matrix[0, 2], "+0.000000E+00;-0.000000E+00"),
@@ -3541,7 +3541,7 @@ namespace TorteDex.Devices
             // On that firmware the shift above sends Count (3) as 0, Imu as 1 and Async as 2, the
             // inverse of the read in GetSynchronizationControl. The two literal 0 arguments fill
             // the reserved positions that the read skips over.
-            var response = PerformTransaction(
+            PerformTransaction(
                 String.Format("VNWRG,32,{0},{1},{2},{3},{4},{5},{6},{7},{8}",
                                (byte)syncInMode,
                                (byte)syncInEdge,
@@ -3587,7 +3587,7 @@ namespace TorteDex.Devices
         /// Enter <c>true</c> to wait for the reply and <c>false</c> to only send the command.</param>
         public void SetSynchronizationStatus(uint syncInCount, uint syncInTime, uint syncOutCount, bool waitForReply = true)
         {
-            var response = PerformTransaction(String.Format("VNWRG,33,{0},{1},{2}", syncInCount, syncInTime,
+            PerformTransaction(String.Format("VNWRG,33,{0},{1},{2}", syncInCount, syncInTime,
                                                             syncOutCount), waitForReply);
         }
         #endregion
@@ -3961,7 +3961,7 @@ namespace TorteDex.Devices
         /// Enter <c>true</c> to wait for the reply and <c>false</c> to only send the command.</param>
         public void SetFilterStartupGyroBias(Vector biasEstimate, bool waitForReply = true)
         {
-            var response = PerformTransaction(String.Format("VNWRG,43,{0},{1},{2}", DoubleToDeviceString(biasEstimate[0], "+0.000000E+00;-0.000000E+00"),
+            PerformTransaction(String.Format("VNWRG,43,{0},{1},{2}", DoubleToDeviceString(biasEstimate[0], "+0.000000E+00;-0.000000E+00"),
                 DoubleToDeviceString(biasEstimate[1], "+0.000000E+00;-0.000000E+00"),
                 DoubleToDeviceString(biasEstimate[2], "+0.000000E+00;-0.000000E+00")), waitForReply, "VNWRG,43");
         }
@@ -3994,7 +3994,7 @@ namespace TorteDex.Devices
         /// Enter <c>true</c> to wait for the reply and <c>false</c> to only send the command.</param>
         public void SetMagnetometerBasicCalibrationControl(HsiMode hsiMode, HsiOutput hsiOutput, byte convergeRate, bool waitForReply = true)
         {
-            var response = PerformTransaction(String.Format("VNWRG,44,{0},{1},{2}", (byte)hsiMode, (byte)hsiOutput, convergeRate), waitForReply);
+            PerformTransaction(String.Format("VNWRG,44,{0},{1},{2}", (byte)hsiMode, (byte)hsiOutput, convergeRate), waitForReply);
         }
         #endregion
 
@@ -4017,8 +4017,7 @@ namespace TorteDex.Devices
                 // overridden). Only the host side changes here, and only in serial mode. With
                 // waitForReply false the switch happens without any confirmation that the sensor
                 // restored.
-                int factoryDefaultBaudrate = FactoryDefaultBaudrate;
-                _vnSerialPort.ChangeBaudrate(factoryDefaultBaudrate);
+                _vnSerialPort.ChangeBaudrate(FactoryDefaultBaudrate);
             }
 
             // Invoke change event.
@@ -4049,7 +4048,7 @@ namespace TorteDex.Devices
 
             cMatrix = new Matrix(new double[,] { { c00, c01, c02 }, { c10, c11, c12 }, { c20, c21, c22 } });
             // Row by row, like the other compensation matrices.
-            bVector = (Vector)ExtractVector3Float(extract);
+            bVector = ExtractVector3Float(extract);
         }
         #endregion
 
@@ -4103,7 +4102,7 @@ namespace TorteDex.Devices
         /// Enter <c>true</c> to wait for the reply and <c>false</c> to only send the command.</param>
         public void SetGpsAntennaOffset(Vector3 gpsAntennaOffset, bool waitForReply = true)
         {
-            var response = PerformTransaction(
+            PerformTransaction(
                 String.Format("VNWRG,57,{0},{1},{2}",
                                ToDeviceString(gpsAntennaOffset.X),
                                ToDeviceString(gpsAntennaOffset.Y),
@@ -4219,7 +4218,7 @@ namespace TorteDex.Devices
         public void SetInsBasicConfiguration(byte scenario, byte ahrsAiding, byte estBaseline, bool waitForReply = true)
         {
             // The fourth value is a fixed 0.
-            var response = PerformTransaction(String.Format("VNWRG,67,{0},{1},{2},0", scenario, ahrsAiding, estBaseline)
+            PerformTransaction(String.Format("VNWRG,67,{0},{1},{2},0", scenario, ahrsAiding, estBaseline)
                 , waitForReply);
         }
         #endregion
@@ -4253,7 +4252,7 @@ namespace TorteDex.Devices
         {
             // Formatted with UsaCulture in the default numeric form rather than the E form used
             // elsewhere, so 0.5 goes out as "0.5".
-            var response = PerformTransaction(String.Format(UsaCulture, "VNWRG,74,{0},{1},{2},{3},{4},{5},{6}",
+            PerformTransaction(String.Format(UsaCulture, "VNWRG,74,{0},{1},{2},{3},{4},{5},{6}",
                 gyroBias.X, gyroBias.Y, gyroBias.Z, accelBias.X, accelBias.Y, accelBias.Z, pressureBias), waitForReply);
         }
         #endregion
@@ -4420,7 +4419,7 @@ namespace TorteDex.Devices
         {
             // Rate and divisor go out as plain integers, the filter rates through
             // ToDeviceString(float).
-            var response = PerformTransaction(
+            PerformTransaction(
                 String.Format("VNWRG,227,{0},{1},{2},{3}",
                                imuRate,
                                navDivisor,
@@ -4444,8 +4443,7 @@ namespace TorteDex.Devices
             if (splitOutput.Count == 2)
                 return "";
 
-            string returnString = splitOutput[2];
-            return returnString;
+            return splitOutput[2];
         }
 
         /// <summary>
@@ -4460,7 +4458,7 @@ namespace TorteDex.Devices
             // so 21 characters throw before anything is sent.
             if (tag.Length > MaxTagLength) throw new ArgumentException(string.Format("The provided tag data must be {0} characters or less.", MaxTagLength));
             var cmdStr = String.Format("VNWRG,00,{0}", tag);
-            var response = PerformTransaction(cmdStr, waitForReply, "VNWRG,00");
+            PerformTransaction(cmdStr, waitForReply, "VNWRG,00");
         }
         #endregion
 
@@ -4475,8 +4473,7 @@ namespace TorteDex.Devices
             var splitOutput = VnAsciiPacket.SplitPacket(result);
 
             // The model text is the third part, after the command name and register number.
-            string returnString = splitOutput[2];
-            return returnString;
+            return splitOutput[2];
         }
         #endregion
 
@@ -4555,8 +4552,7 @@ namespace TorteDex.Devices
         {
              string result = PerformTransaction("VNRRG,05", true, "VNRRG,05");
              var output = VnAsciiPacket.SplitPacket(result);
-             int outballs =  Convert.ToInt32(output[2]);
-             return outballs;
+             return Convert.ToInt32(output[2]);
         }
 
         /// <summary>
@@ -4592,7 +4588,7 @@ namespace TorteDex.Devices
             // ChangeHostConnectionBaudrate follows.
             EnsureBaudrateIsValid(baudrate);
 
-            var result = PerformTransaction(string.Format("VNWRG,05,{0}", baudrate), waitForReply, "VNWRG,05");
+            PerformTransaction(string.Format("VNWRG,05,{0}", baudrate), waitForReply, "VNWRG,05");
         }
 
         /// <summary>
@@ -4611,7 +4607,7 @@ namespace TorteDex.Devices
             EnsureBaudrateIsValid(baudrate);
             EnsureValidSerialPortIndex(serialPortIndex);
 
-            string result = PerformTransaction(String.Format("VNWRG,05,{0},{1}", baudrate, serialPortIndex), waitForReply, "VNWRG,05");
+            PerformTransaction(String.Format("VNWRG,05,{0},{1}", baudrate, serialPortIndex), waitForReply, "VNWRG,05");
         }
 
         /// <summary>
@@ -4970,7 +4966,7 @@ namespace TorteDex.Devices
         {
             // Formatted with UsaCulture in the default numeric form; the second value is a fixed
             // 0.
-            var response = PerformTransaction(String.Format(UsaCulture, "VNWRG,48,{0},0", maxRateError), waitForReply);
+            PerformTransaction(String.Format(UsaCulture, "VNWRG,48,{0},0", maxRateError), waitForReply);
         }
         #endregion
 
@@ -5042,7 +5038,7 @@ namespace TorteDex.Devices
         {
             // Window sizes go out as integers and the filter modes as bytes, in the order the
             // getter reads them.
-            var response = PerformTransaction(String.Format("VNWRG,85,{0},{1},{2},{3},{4},{5},{6},{7},{8},{9}",
+            PerformTransaction(String.Format("VNWRG,85,{0},{1},{2},{3},{4},{5},{6},{7},{8},{9}",
                 magWindowSize, accelWindowSize, gyroWindowSize, tempWindowSize, presWindowSize, (byte)magFilterMode,
                 (byte)accelFilterMode, (byte)gyroFilterMode, (byte)tempFilterMode, (byte)presFilterMode), waitForReply
                 , null);
