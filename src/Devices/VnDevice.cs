@@ -2533,7 +2533,7 @@ namespace TorteDex.Devices
         public static string DoubleToDeviceString(double d, string format)
         {
             // Uses UsaCulture, so the decimal point is '.' on any host. The register setters pass
-            // "+0.000000E+00;-0.000000E+00", the same seven-digit signed form as
+            // VnAsciiPacket.SinglePointFormat, the same seven-digit signed form as
             // ToDeviceString(float).
             return d.ToString(format, UsaCulture);
         }
@@ -2548,7 +2548,7 @@ namespace TorteDex.Devices
             // The two-section format always gives an explicit sign and eleven significant digits:
             // 9.79375 becomes "+9.7937500000E+00" and -0.5 becomes "-5.0000000000E-01". Zero takes
             // the first section: "+0.0000000000E+00".
-            return d.ToString("+0.0000000000E+00;-0.0000000000E+00", UsaCulture);
+            return d.ToString(VnAsciiPacket.DoublePointFormat, UsaCulture);
         }
 
         /// <summary>
@@ -2560,7 +2560,7 @@ namespace TorteDex.Devices
         {
             // Float form with seven significant digits and an explicit sign: 1234.5 becomes
             // "+1.234500E+03" and -9.79375 becomes "-9.793750E+00".
-            return d.ToString("+0.000000E+00;-0.000000E+00", UsaCulture);
+            return d.ToString(VnAsciiPacket.SinglePointFormat, UsaCulture);
         }       
         #endregion
         #region Protected methods.
@@ -2801,12 +2801,12 @@ namespace TorteDex.Devices
             // Written in the order GetMagneticAndGravityReferenceVectors reads them: magnetic X,
             // Y, Z, then gravity X, Y, Z.
             var cmdStr = string.Format("VNWRG,21,{0},{1},{2},{3},{4},{5}",
-                DoubleToDeviceString(magVector[0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(magVector[1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(magVector[2], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(gravityVector[0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(gravityVector[1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(gravityVector[2], "+0.000000E+00;-0.000000E+00"));
+                DoubleToDeviceString(magVector[0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(magVector[1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(magVector[2], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(gravityVector[0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(gravityVector[1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(gravityVector[2], VnAsciiPacket.SinglePointFormat));
 
             PerformTransaction(cmdStr, waitForReply, "VNWRG,21");
         }
@@ -3063,16 +3063,16 @@ namespace TorteDex.Devices
             // Ten values in the order the getter reads them: angular walk, then the angular rate,
             // magnetic and acceleration vectors.
             PerformTransaction(String.Format("VNWRG,22,{0},{1},{2},{3},{4},{5},{6},{7},{8},{9}",
-                DoubleToDeviceString(angularWalkVariance, "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(angularVariance[0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(angularVariance[1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(angularVariance[2], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(magVariance[0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(magVariance[1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(magVariance[2], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(accelVariance[0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(accelVariance[1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(accelVariance[2], "+0.000000E+00;-0.000000E+00")), waitForReply, "VNWRG,22");
+                DoubleToDeviceString(angularWalkVariance, VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(angularVariance[0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(angularVariance[1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(angularVariance[2], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(magVariance[0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(magVariance[1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(magVariance[2], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(accelVariance[0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(accelVariance[1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(accelVariance[2], VnAsciiPacket.SinglePointFormat)), waitForReply, "VNWRG,22");
         }
         #endregion
 
@@ -3114,18 +3114,18 @@ namespace TorteDex.Devices
         {
             // Written row by row, matching GetMagnetometerCompensation.
             PerformTransaction(String.Format("VNWRG,23,{0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11}",
-                DoubleToDeviceString(sMatrix[0, 0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(sMatrix[0, 1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(sMatrix[0, 2], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(sMatrix[1, 0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(sMatrix[1, 1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(sMatrix[1, 2], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(sMatrix[2, 0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(sMatrix[2, 1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(sMatrix[2, 2], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(mVector[0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(mVector[1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(mVector[2], "+0.000000E+00;-0.000000E+00")), waitForReply, "VNWRG,23");
+                DoubleToDeviceString(sMatrix[0, 0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(sMatrix[0, 1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(sMatrix[0, 2], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(sMatrix[1, 0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(sMatrix[1, 1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(sMatrix[1, 2], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(sMatrix[2, 0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(sMatrix[2, 1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(sMatrix[2, 2], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(mVector[0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(mVector[1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(mVector[2], VnAsciiPacket.SinglePointFormat)), waitForReply, "VNWRG,23");
 
             // Raised right after the write. With waitForReply false the sensor has not
             // acknowledged the values when handlers run. With true, a transaction that throws
@@ -3180,10 +3180,10 @@ namespace TorteDex.Devices
                 throw new ArgumentException(string.Format("The provided 'Acceleration Disturbance Memory' parameter is out of bounds. Received value '{0}'. Must be within 0 to 1.", accelDistMem));
 
             var cmdStr = String.Format("VNWRG,24,{0},{1},{2},{3}",
-                DoubleToDeviceString(magDistGain, "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(accelDistGain, "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(magDistMem, "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(accelDistMem, "+0.000000E+00;-0.000000E+00"));
+                DoubleToDeviceString(magDistGain, VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(accelDistGain, VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(magDistMem, VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(accelDistMem, VnAsciiPacket.SinglePointFormat));
 
             PerformTransaction(cmdStr, waitForReply, "VNWRG,24");
         }
@@ -3226,18 +3226,18 @@ namespace TorteDex.Devices
         {
             // Written row by row, matching GetAccelerationCompensation.
             PerformTransaction(String.Format("VNWRG,25,{0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11}",
-                DoubleToDeviceString(cMatrix[0, 0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(cMatrix[0, 1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(cMatrix[0, 2], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(cMatrix[1, 0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(cMatrix[1, 1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(cMatrix[1, 2], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(cMatrix[2, 0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(cMatrix[2, 1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(cMatrix[2, 2], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(bVector[0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(bVector[1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(bVector[2], "+0.000000E+00;-0.000000E+00")), waitForReply, "VNWRG,25");
+                DoubleToDeviceString(cMatrix[0, 0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(cMatrix[0, 1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(cMatrix[0, 2], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(cMatrix[1, 0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(cMatrix[1, 1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(cMatrix[1, 2], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(cMatrix[2, 0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(cMatrix[2, 1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(cMatrix[2, 2], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(bVector[0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(bVector[1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(bVector[2], VnAsciiPacket.SinglePointFormat)), waitForReply, "VNWRG,25");
         }
         #endregion
 
@@ -3278,18 +3278,18 @@ namespace TorteDex.Devices
         {
             // Written row by row, matching GetGyroCompensation.
             PerformTransaction(String.Format("VNWRG,84,{0},{1},{2},{3},{4},{5},{6},{7},{8},{9},{10},{11}",
-                DoubleToDeviceString(cMatrix[0, 0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(cMatrix[0, 1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(cMatrix[0, 2], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(cMatrix[1, 0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(cMatrix[1, 1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(cMatrix[1, 2], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(cMatrix[2, 0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(cMatrix[2, 1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(cMatrix[2, 2], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(bVector[0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(bVector[1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(bVector[2], "+0.000000E+00;-0.000000E+00")), waitForReply, "VNWRG,84");
+                DoubleToDeviceString(cMatrix[0, 0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(cMatrix[0, 1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(cMatrix[0, 2], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(cMatrix[1, 0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(cMatrix[1, 1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(cMatrix[1, 2], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(cMatrix[2, 0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(cMatrix[2, 1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(cMatrix[2, 2], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(bVector[0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(bVector[1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(bVector[2], VnAsciiPacket.SinglePointFormat)), waitForReply, "VNWRG,84");
         }
         #endregion
 
@@ -3326,15 +3326,15 @@ namespace TorteDex.Devices
         public void SetReferenceFrameRotation(Dcm matrix, bool waitForReply = true)
         {
             PerformTransaction(String.Format("VNWRG,26,{0},{1},{2},{3},{4},{5},{6},{7},{8}",
-                DoubleToDeviceString(matrix[0, 0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(matrix[0, 1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(matrix[0, 2], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(matrix[1, 0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(matrix[1, 1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(matrix[1, 2], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(matrix[2, 0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(matrix[2, 1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(matrix[2, 2], "+0.000000E+00;-0.000000E+00")), waitForReply, "VNWRG,26");
+                DoubleToDeviceString(matrix[0, 0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(matrix[0, 1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(matrix[0, 2], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(matrix[1, 0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(matrix[1, 1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(matrix[1, 2], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(matrix[2, 0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(matrix[2, 1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(matrix[2, 2], VnAsciiPacket.SinglePointFormat)), waitForReply, "VNWRG,26");
         }
         #endregion
 
@@ -3630,9 +3630,9 @@ namespace TorteDex.Devices
                                          ((byte)externalMagnetometerMode).ToString(),
                                          ((byte)externalAccelerometerMode).ToString(),
                                          ((byte)externalGyroscopeMode).ToString(),
-                                         DoubleToDeviceString(gyroLimit.X, "+0.000000E+00;-0.000000E+00"),
-                                         DoubleToDeviceString(gyroLimit.Y, "+0.000000E+00;-0.000000E+00"),
-                                         DoubleToDeviceString(gyroLimit.Z, "+0.000000E+00;-0.000000E+00")
+                                         DoubleToDeviceString(gyroLimit.X, VnAsciiPacket.SinglePointFormat),
+                                         DoubleToDeviceString(gyroLimit.Y, VnAsciiPacket.SinglePointFormat),
+                                         DoubleToDeviceString(gyroLimit.Z, VnAsciiPacket.SinglePointFormat)
                                      });
 
             // Joined with commas after the register number: four byte modes, then the three gyro
@@ -3733,15 +3733,15 @@ namespace TorteDex.Devices
             // Nine values in the order the generic getter reads them.
             string command = String.Format("VNWRG,{0},{1},{2},{3},{4},{5},{6},{7},{8},{9}",
                 registerId,
-                DoubleToDeviceString(baseTuning[0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(baseTuning[1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(baseTuning[2], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(adaptiveTuning[0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(adaptiveTuning[1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(adaptiveTuning[2], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(adaptiveFiltering[0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(adaptiveFiltering[1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(adaptiveFiltering[2], "+0.000000E+00;-0.000000E+00"));
+                DoubleToDeviceString(baseTuning[0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(baseTuning[1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(baseTuning[2], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(adaptiveTuning[0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(adaptiveTuning[1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(adaptiveTuning[2], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(adaptiveFiltering[0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(adaptiveFiltering[1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(adaptiveFiltering[2], VnAsciiPacket.SinglePointFormat));
 
             PerformTransaction(command, waitForReply);
         }
@@ -3802,15 +3802,15 @@ namespace TorteDex.Devices
             // Written in the order the generic getter reads them.
             string command = String.Format("VNWRG,{0},{1},{2},{3},{4},{5},{6},{7},{8},{9}",
                 registerId,
-                DoubleToDeviceString(minFiltering.X, "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(minFiltering.Y, "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(minFiltering.Z, "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(maxFiltering.X, "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(maxFiltering.Y, "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(maxFiltering.Z, "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(maxAdaptRate, "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(disturbanceWindow, "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(maxTuning, "+0.000000E+00;-0.000000E+00"));
+                DoubleToDeviceString(minFiltering.X, VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(minFiltering.Y, VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(minFiltering.Z, VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(maxFiltering.X, VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(maxFiltering.Y, VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(maxFiltering.Z, VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(maxAdaptRate, VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(disturbanceWindow, VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(maxTuning, VnAsciiPacket.SinglePointFormat));
 
             PerformTransaction(command, waitForReply);
         }
@@ -3927,15 +3927,15 @@ namespace TorteDex.Devices
         public void SetVpeGyroBasicTuning(Vector angularWalkVariance, Vector baseTuning, Vector adaptiveTuning, bool waitForReply = true)
         {
             string command = String.Format("VNWRG,40,{0},{1},{2},{3},{4},{5},{6},{7},{8}",
-                DoubleToDeviceString(angularWalkVariance[0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(angularWalkVariance[1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(angularWalkVariance[2], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(baseTuning[0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(baseTuning[1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(baseTuning[2], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(adaptiveTuning[0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(adaptiveTuning[1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(adaptiveTuning[2], "+0.000000E+00;-0.000000E+00"));
+                DoubleToDeviceString(angularWalkVariance[0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(angularWalkVariance[1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(angularWalkVariance[2], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(baseTuning[0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(baseTuning[1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(baseTuning[2], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(adaptiveTuning[0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(adaptiveTuning[1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(adaptiveTuning[2], VnAsciiPacket.SinglePointFormat));
             PerformTransaction(command, waitForReply);
         }
         #endregion   
@@ -3961,9 +3961,9 @@ namespace TorteDex.Devices
         /// Enter <c>true</c> to wait for the reply and <c>false</c> to only send the command.</param>
         public void SetFilterStartupGyroBias(Vector biasEstimate, bool waitForReply = true)
         {
-            PerformTransaction(String.Format("VNWRG,43,{0},{1},{2}", DoubleToDeviceString(biasEstimate[0], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(biasEstimate[1], "+0.000000E+00;-0.000000E+00"),
-                DoubleToDeviceString(biasEstimate[2], "+0.000000E+00;-0.000000E+00")), waitForReply, "VNWRG,43");
+            PerformTransaction(String.Format("VNWRG,43,{0},{1},{2}", DoubleToDeviceString(biasEstimate[0], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(biasEstimate[1], VnAsciiPacket.SinglePointFormat),
+                DoubleToDeviceString(biasEstimate[2], VnAsciiPacket.SinglePointFormat)), waitForReply, "VNWRG,43");
         }
         #endregion
 
